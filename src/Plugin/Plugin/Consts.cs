@@ -1,0 +1,24 @@
+namespace Plugin
+{
+    public static class Consts
+    {
+        /// <summary>
+        /// Айди модуля лицензии.
+        /// </summary>
+        public const int PluginLicenseModuleId = 21016318;
+
+        public const string SentryDsn = "https://00000000000000000000000000000000@sentry.example/15";
+
+        public const string ElkUrl = "https://logs.example";
+
+        public const string ReleaseVersion = "10.11.9";
+        public const string ReleaseType = "dev";
+        public const string ProjectName = "iiko-sailplay";
+        public const string SourceName = "plugin";
+
+        /// <summary>
+        /// Имя плагина
+        /// </summary>
+        public const string PluginName = "Plugin.SailPlayPlugin";
+    }
+}
