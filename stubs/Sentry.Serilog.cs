@@ -1,0 +1,62 @@
+// Stand-in for Sentry.Serilog, which no registry here serves: WriteTo.Sentry starts the real Sentry SDK and hands Serilog's events to it.
+using System;
+using Sentry.Serilog;
+using Serilog.Configuration;
+using Serilog.Core;
+using Serilog.Events;
+
+namespace Sentry.Serilog
+{
+    public class SentrySerilogOptions : SentryOptions
+    {
+        public LogEventLevel MinimumBreadcrumbLevel { get; set; } = LogEventLevel.Information;
+        public LogEventLevel MinimumEventLevel { get; set; } = LogEventLevel.Error;
+    }
+
+    internal sealed class SentrySink : ILogEventSink, IDisposable
+    {
+        private readonly SentrySerilogOptions _options;
+        private readonly IDisposable _sdk;
+
+        public SentrySink(SentrySerilogOptions options)
+        {
+            _options = options;
+            _sdk = SentrySdk.Init(options);
+        }
+
+        public void Emit(LogEvent logEvent)
+        {
+            var message = logEvent.RenderMessage();
+            if (logEvent.Level >= _options.MinimumEventLevel)
+            {
+                SentrySdk.CaptureEvent(new SentryEvent(logEvent.Exception)
+                {
+                    Message = message,
+                    Level = (SentryLevel)Math.Max(0, (int)logEvent.Level - 1)
+                });
+            }
+            else if (logEvent.Level >= _options.MinimumBreadcrumbLevel)
+            {
+                SentrySdk.AddBreadcrumb(message, level: (BreadcrumbLevel)Math.Max(-1, (int)logEvent.Level - 2));
+            }
+        }
+
+        public void Dispose()
+        {
+            _sdk.Dispose();
+        }
+    }
+}
+
+namespace Serilog
+{
+    public static class SentrySinkExtensions
+    {
+        public static LoggerConfiguration Sentry(this LoggerSinkConfiguration writeTo, Action<SentrySerilogOptions> configure)
+        {
+            var options = new SentrySerilogOptions();
+            configure(options);
+            return writeTo.Sink(new SentrySink(options));
+        }
+    }
+}
