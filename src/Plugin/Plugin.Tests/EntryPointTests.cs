@@ -46,9 +46,9 @@ namespace Plugin.Tests
             }, log);
 
             plugin.Dispose();
-            Assert.Equal("Info: SailPlay iiko-sailplay 10.11.9 (dev) stopped.", log[2]);
-            Assert.Equal("Info: Plugin stopped.", log[3]);
-            Assert.Equal(4, log.Count);
+            Log.Warning("after stop");
+            Assert.Equal(new[] { "Info: SailPlay iiko-sailplay 10.11.9 (dev) stopped.", "Info: Plugin stopped." },
+                log.GetRange(2, log.Count - 2));
         }
 
         [Fact]
