@@ -9,7 +9,6 @@ using Resto.Front.Api.Attributes;
 using Sentry.Serilog;
 using Serilog;
 using Serilog.Events;
-using ILogger = Serilog.ILogger;
 
 namespace Plugin
 {
